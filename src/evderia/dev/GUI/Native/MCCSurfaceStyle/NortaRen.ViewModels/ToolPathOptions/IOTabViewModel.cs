@@ -1,0 +1,76 @@
+using ManagedUI.Interop;
+using System;
+using System.ComponentModel;
+using System.Windows.Input;
+using NortaRen;
+
+namespace NortaRen.ViewModels
+{
+    public partial class DialogViewModel : CheckHolderViewModelBase, IDisposable
+    {
+        #region Constructors and Destructor
+        #endregion
+
+        #region Events
+        #endregion
+
+        #region Accessors
+
+        [DisplayName("OKCommand")]
+        public ICommand OKCommand
+        {
+            get
+            {
+                return m_OKCommand;
+            }
+        }
+
+        [DisplayName("ApplyCommand")]
+        public ICommand ApplyCommand
+        {
+            get
+            {
+                return m_ApplyCommand;
+            }
+        }
+
+        [DisplayName("CancelCommand")]
+        public ICommand CancelCommand
+        {
+            get
+            {
+                return m_CancelCommand;
+            }
+        }
+
+        [DisplayName("HelpCommand")]
+        public ICommand HelpCommand
+        {
+            get
+            {
+                return m_HelpCommand;
+            }
+        }
+
+        #endregion
+
+        #region Methods
+        #endregion
+
+        #region Indexers
+        #endregion
+
+        #region Finalizers
+        #endregion
+
+        #region Variables
+
+        private bool m_IsDisposed;
+        private ICommand m_OKCommand;
+        private ICommand m_ApplyCommand;
+        private ICommand m_CancelCommand;
+        private ICommand m_HelpCommand;
+
+        #endregion
+    }
+}
