@@ -32,6 +32,36 @@ namespace ManagedUI.Interop
 
         #region Construction and Destruction
 
+        /// <summary>
+        /// Lists the native collection's holders, then follows each add and remove that its observer calls back with.
+        /// </summary>
+        unsafe public HolderReferenceCollection(ConnectionBlock* pCollection)
+            : base(new ObservableCollection<HolderReferenceViewModel>())
+        {
+            m_ProxyWrapping = pProxy => new HolderReferenceViewModel(pProxy);
+            m_spWrapping = new NativeReferenceHolder((std.NativeBlock64*)Module1.CreateNativeBlock(OnNativeCollectionChanged));
+            m_spCollectionObserver = new NativeCollectionObserverHandle(pCollection, m_spWrapping.GetNativeBlock());
+            int count = Module1.GetItemCount(pCollection);
+            for (int index = 0; index < count; index++)
+            {
+                ObservableItems.Add(m_ProxyWrapping(Module1.GetItem(pCollection, index)));
+            }
+        }
+
+        unsafe private void OnNativeCollectionChanged(bool added, int index, IObservableModelProxy* pItem)
+        {
+            if (added)
+            {
+                ObservableItems.Insert(index, m_ProxyWrapping(pItem));
+            }
+            else
+            {
+                var removed = ObservableItems[index];
+                ObservableItems.RemoveAt(index);
+                removed.Dispose();
+            }
+        }
+
         ~HolderReferenceCollection()
         {
             Dispose(false);

@@ -8,6 +8,12 @@ unsafe public sealed partial class NativeToolReferenceHandle : IDisposable
 {
     private std.NativeToolModel* pPtr;
 
+    public NativeToolReferenceHandle(IToolReference* pNativeModel)
+    {
+        pPtr = (std.NativeToolModel*)Module1.AllocateMemory(16ul);
+        pPtr->Model = pNativeModel;
+    }
+
     ~NativeToolReferenceHandle()
     {
         Dispose(false);
@@ -31,6 +37,21 @@ unsafe public sealed partial class NativeToolReferenceHandle : IDisposable
     {
         Module1.ResetToolModel(pPtr);
         GC.KeepAlive(this);
+    }
+
+    private void OnDispose()
+    {
+        OnFinalize();
+    }
+
+    private void OnFinalize()
+    {
+        if (pPtr != null)
+        {
+            reset();
+            Module1.FreeMemory(pPtr, 16ul);
+            pPtr = null;
+        }
     }
 
     [HandleProcessCorruptedStateExceptions]

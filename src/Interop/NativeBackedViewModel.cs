@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
+using QuameFen.MVVM;
 
 namespace ManagedUI.Interop
 {
@@ -100,6 +101,13 @@ namespace ManagedUI.Interop
         private bool m_IsDisposed = false;
         #region Construction and Destruction
 
+        protected NativeBackedViewModel(IToolReference* pNativeModel)
+        {
+            m_spNativeModel = new NativeToolReferenceHandle(pNativeModel);
+            m_pModelProxy = (IObservableModelProxy*)pNativeModel;
+            m_spModelObserver = new NativeObserverHandle(m_pModelProxy, RaisePropertyChanged);
+        }
+
         ~NativeBackedViewModel()
         {
             Dispose(false);
@@ -138,6 +146,16 @@ namespace ManagedUI.Interop
         #endregion
 
         #region framework methods
+
+        private void EarlyDestroy()
+        {
+            if (m_IsDisposed == false)
+            {
+                m_PropertyDestroyer?.Invoke();
+                LateDestroy();
+                m_IsDisposed = true;
+            }
+        }
 
         private void LateDestroy()
         {

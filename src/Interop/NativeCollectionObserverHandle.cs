@@ -6,6 +6,12 @@ unsafe public sealed partial class NativeCollectionObserverHandle : IDisposable
 {
     private std.NativeCollectionObserver* pPtr;
 
+    public NativeCollectionObserverHandle(ManagedUI.Interop.ConnectionBlock* pCollection, std.NativeBlock64* pBlock)
+    {
+        pPtr = (std.NativeCollectionObserver*)Module1.AllocateMemory(16ul);
+        pPtr->Observer = Module1.ConnectCollectionObserver(pCollection, pBlock);
+    }
+
     ~NativeCollectionObserverHandle()
     {
         Dispose(false);
@@ -29,6 +35,21 @@ unsafe public sealed partial class NativeCollectionObserverHandle : IDisposable
     {
         Module1.ResetCollectionObserver(pPtr);
         GC.KeepAlive(this);
+    }
+
+    private void OnDispose()
+    {
+        OnFinalize();
+    }
+
+    private void OnFinalize()
+    {
+        if (pPtr != null)
+        {
+            reset();
+            Module1.FreeMemory(pPtr, 16ul);
+            pPtr = null;
+        }
     }
 
     [HandleProcessCorruptedStateExceptions]

@@ -6,6 +6,12 @@ unsafe public sealed partial class NativeObserverHandle : IDisposable
 {
     private std.NativeModelHandle* pPtr;
 
+    public NativeObserverHandle(IObservableModelProxy* pModelProxy, Action<string> callback)
+    {
+        pPtr = (std.NativeModelHandle*)Module1.AllocateMemory(16ul);
+        pPtr->Observer = Module1.ConnectObserver(pModelProxy, callback);
+    }
+
     ~NativeObserverHandle()
     {
         Dispose(false);
@@ -15,6 +21,21 @@ unsafe public sealed partial class NativeObserverHandle : IDisposable
     {
         Module1.ResetModelHandle(pPtr);
         GC.KeepAlive(this);
+    }
+
+    private void OnDispose()
+    {
+        OnFinalize();
+    }
+
+    private void OnFinalize()
+    {
+        if (pPtr != null)
+        {
+            reset();
+            Module1.FreeMemory(pPtr, 16ul);
+            pPtr = null;
+        }
     }
 
     [HandleProcessCorruptedStateExceptions]

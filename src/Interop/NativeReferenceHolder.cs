@@ -44,6 +44,21 @@ unsafe public sealed partial class NativeReferenceHolder : IDisposable
         GC.KeepAlive(this);
     }
 
+    private void OnDispose()
+    {
+        OnFinalize();
+    }
+
+    private void OnFinalize()
+    {
+        if (pPtr != null)
+        {
+            reset();
+            Module1.FreeMemory(pPtr, 16ul);
+            pPtr = null;
+        }
+    }
+
     [HandleProcessCorruptedStateExceptions]
     protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {

@@ -4,6 +4,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Threading;
+using QuameFen.MVVM;
 
 #pragma warning disable 108
 
@@ -67,6 +68,23 @@ namespace ManagedUI.Interop
     readonly NativeModelObserverHandle m_spModelObserver;
     bool m_IsDisposed;
     Action m_PropertyDestroyer;
+
+    protected ManagedViewModelBase(ICheckToolReachManager* pNativeModel)
+    {
+      m_spNativeModel = new NativeModelHandle(pNativeModel);
+      m_pModelProxy = (IObservableModelProxy*)pNativeModel;
+      m_spModelObserver = new NativeModelObserverHandle(m_pModelProxy, RaisePropertyChanged);
+      CreateINotifyPropertyChangedProperties_();
+    }
+
+    void Dispose_()
+    {
+      if(!m_IsDisposed)
+      {
+        m_IsDisposed = true;
+        m_PropertyDestroyer?.Invoke();
+      }
+    }
 
     void CreateINotifyPropertyChangedProperties_()
     {

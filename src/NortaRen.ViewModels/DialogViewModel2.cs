@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Windows.Input;
+using CommunityToolkit.Mvvm.Input;
 
 using ManagedUI.Interop;
 
@@ -13,6 +14,12 @@ namespace NortaRen.ViewModels
   public class DialogViewModel2 : ManagedViewModelBase, IDisposable
   {
     bool m_IsDisposed;
+
+    public unsafe DialogViewModel2(ICheckToolReachManager* pNativeModel)
+      : base(pNativeModel)
+    {
+      CreateINotifyPropertyChangedProperties_();
+    }
 
     ICommand m_OKCommand;
     [DisplayName("OKCommand")]
@@ -118,8 +125,16 @@ namespace NortaRen.ViewModels
       }
     }
 
-    void CreateINotifyPropertyChangedProperties_()
+    unsafe void CreateINotifyPropertyChangedProperties_()
     {
+      m_OKCommand = new RelayCommand(() => RawNativeModel->OK());
+      RegisterPropertyDestroyer(DestroyOKCommandProperty);
+      m_ApplyCommand = new RelayCommand(() => RawNativeModel->Apply());
+      RegisterPropertyDestroyer(DestroyApplyCommandProperty);
+      m_CancelCommand = new RelayCommand(() => RawNativeModel->Cancel());
+      RegisterPropertyDestroyer(DestroyCancelCommandProperty);
+      m_HelpCommand = new RelayCommand(() => RawNativeModel->Help());
+      RegisterPropertyDestroyer(DestroyHelpCommandProperty);
     }
 
     [HandleProcessCorruptedStateExceptions]

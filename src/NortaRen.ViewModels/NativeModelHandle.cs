@@ -9,6 +9,12 @@ public sealed unsafe partial class NativeModelHandle : IDisposable
 {
   std.NativeCheckToolReachModel* pPtr;
 
+  public NativeModelHandle(ICheckToolReachManager* pNativeModel)
+  {
+    pPtr = (std.NativeCheckToolReachModel*)Module1.AllocateMemory(16ul);
+    pPtr->Model = pNativeModel;
+  }
+
   public ICheckToolReachManager* ReadManagerPointer()
   {
     ICheckToolReachManager* result = *(ICheckToolReachManager**)pPtr;
@@ -26,6 +32,21 @@ public sealed unsafe partial class NativeModelHandle : IDisposable
   {
     Module1.ResetManagerPointer(pPtr);
     GC.KeepAlive(this);
+  }
+
+  private void OnDispose()
+  {
+    OnFinalize();
+  }
+
+  private void OnFinalize()
+  {
+    if(pPtr != null)
+    {
+      reset();
+      Module1.FreeMemory(pPtr, 16ul);
+      pPtr = null;
+    }
   }
 
   [HandleProcessCorruptedStateExceptions]

@@ -9,10 +9,31 @@ public sealed unsafe partial class NativeModelObserverHandle : IDisposable
 {
   std.NativeModelObserver* pPtr;
 
+  public NativeModelObserverHandle(IObservableModelProxy* pModelProxy, Action<string> callback)
+  {
+    pPtr = (std.NativeModelObserver*)Module1.AllocateMemory(16ul);
+    pPtr->Observer = Module1.ConnectObserver(pModelProxy, callback);
+  }
+
   public void reset()
   {
     Module1.ResetObserverPointer(pPtr);
     GC.KeepAlive(this);
+  }
+
+  private void OnDispose()
+  {
+    OnFinalize();
+  }
+
+  private void OnFinalize()
+  {
+    if(pPtr != null)
+    {
+      reset();
+      Module1.FreeMemory(pPtr, 16ul);
+      pPtr = null;
+    }
   }
 
   [HandleProcessCorruptedStateExceptions]

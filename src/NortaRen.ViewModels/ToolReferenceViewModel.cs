@@ -19,6 +19,28 @@ namespace NortaRen.ViewModels
 
     EditableDoubleViewModel m_Projection;
 
+    public unsafe ToolReferenceViewModel(IObservableModelProxy* pProxy)
+      : base((IToolReference*)pProxy)
+    {
+      CreateINotifyPropertyChangedProperties_();
+    }
+
+    public EditableIntViewModel Number
+    {
+      get
+      {
+        return m_Number;
+      }
+    }
+
+    public EditableDoubleViewModel Projection
+    {
+      get
+      {
+        return m_Projection;
+      }
+    }
+
     void Dispose_()
     {
       if(!m_IsDisposed)
@@ -27,8 +49,12 @@ namespace NortaRen.ViewModels
       }
     }
 
-    void CreateINotifyPropertyChangedProperties_()
+    unsafe void CreateINotifyPropertyChangedProperties_()
     {
+      m_Number = new EditableIntViewModel(m_pModelProxy, "Number", &RawNativeModel->Number);
+      RegisterPropertyDestroyer(DestroyNumberProperty);
+      m_Projection = new EditableDoubleViewModel(m_pModelProxy, "Projection", &RawNativeModel->Projection);
+      RegisterPropertyDestroyer(DestroyProjectionProperty);
     }
 
     void DestroyNumberProperty()

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Runtime.ExceptionServices;
 using System.Windows.Input;
+using CommunityToolkit.Mvvm.Input;
 using ManagedUI.Interop;
 using NortaRen.ViewModels;
 
@@ -64,6 +65,61 @@ namespace NortaRen.ViewModels
         #endregion
 
         #region Construction and Destruction
+
+        public unsafe CheckHolderManagerViewModel(ICheckHolderManager* pNativeModel)
+            : base(pNativeModel)
+        {
+            m_OperationToolProjection = new EditableDoubleViewModel(m_pModelProxy, "OperationToolProjection", &pNativeModel->OperationToolProjection);
+            RegisterPropertyDestroyer(DestroyOperationToolProjectionProperty);
+            m_HolderLibraryName = new EditableStringViewModel(m_pModelProxy, "HolderLibraryName", &pNativeModel->HolderLibraryName);
+            RegisterPropertyDestroyer(DestroyHolderLibraryNameProperty);
+            m_ShowSafeMotion = new EditableBoolViewModel(m_pModelProxy, "ShowSafeMotion", &pNativeModel->ShowSafeMotion);
+            RegisterPropertyDestroyer(DestroyShowSafeMotionProperty);
+            m_ShowUnsafeMotion = new EditableBoolViewModel(m_pModelProxy, "ShowUnsafeMotion", &pNativeModel->ShowUnsafeMotion);
+            RegisterPropertyDestroyer(DestroyShowUnsafeMotionProperty);
+            m_Resolution = new EditableDoubleViewModel(m_pModelProxy, "Resolution", &pNativeModel->Resolution);
+            RegisterPropertyDestroyer(DestroyResolutionProperty);
+            m_Tolerance = new EditableDoubleViewModel(m_pModelProxy, "Tolerance", &pNativeModel->Tolerance);
+            RegisterPropertyDestroyer(DestroyToleranceProperty);
+            m_HolderClearance = new EditableDoubleViewModel(m_pModelProxy, "HolderClearance", &pNativeModel->HolderClearance);
+            RegisterPropertyDestroyer(DestroyHolderClearanceProperty);
+            m_ShankClearance = new EditableDoubleViewModel(m_pModelProxy, "ShankClearance", &pNativeModel->ShankClearance);
+            RegisterPropertyDestroyer(DestroyShankClearanceProperty);
+            m_OperationName = new EditableStringViewModel(m_pModelProxy, "OperationName", &pNativeModel->OperationName);
+            RegisterPropertyDestroyer(DestroyOperationNameProperty);
+            m_SourceToolProjection = new EditableDoubleViewModel(m_pModelProxy, "SourceToolProjection", &pNativeModel->SourceToolProjection);
+            RegisterPropertyDestroyer(DestroySourceToolProjectionProperty);
+            m_ResultMessage = new EditableStringViewModel(m_pModelProxy, "ResultMessage", &pNativeModel->ResultMessage);
+            RegisterPropertyDestroyer(DestroyResultMessageProperty);
+            m_ResultToolProjection = new EditableDoubleViewModel(m_pModelProxy, "ResultToolProjection", &pNativeModel->ResultToolProjection);
+            RegisterPropertyDestroyer(DestroyResultToolProjectionProperty);
+            m_SafeMotionColor = new EditableColorViewModel(m_pModelProxy, "SafeMotionColor", &pNativeModel->SafeMotionColor);
+            RegisterPropertyDestroyer(DestroySafeMotionColorProperty);
+            m_UnsafeMotionColor = new EditableColorViewModel(m_pModelProxy, "UnsafeMotionColor", &pNativeModel->UnsafeMotionColor);
+            RegisterPropertyDestroyer(DestroyUnsafeMotionColorProperty);
+            m_SourceToolProjection.PropertyChanged += OnSourceToolProjectionPropertyChanged;
+            m_ResultToolProjection.PropertyChanged += OnResultToolProjectionPropertyChanged;
+            InitializeCollectionField(ref m_LibraryHolders, pNativeModel->LibraryHolders);
+            RegisterPropertyDestroyer(DestroyLibraryHoldersProperty);
+            m_SelectHolderLibraryCommand = new RelayCommand(() => RawNativeModel->SelectHolderLibrary());
+            RegisterPropertyDestroyer(DestroySelectHolderLibraryCommandProperty);
+            m_AddHolderCommand = new RelayCommand(() => RawNativeModel->AddHolder());
+            RegisterPropertyDestroyer(DestroyAddHolderCommandProperty);
+            m_PerformTestCommand = new RelayCommand(() => RawNativeModel->PerformTest());
+            RegisterPropertyDestroyer(DestroyPerformTestCommandProperty);
+            m_ResetTestSetupCommand = new RelayCommand(() => RawNativeModel->ResetTestSetup());
+            RegisterPropertyDestroyer(DestroyResetTestSetupCommandProperty);
+            m_SelectSafeMotionColorCommand = new RelayCommand(() => RawNativeModel->SelectSafeMotionColor());
+            RegisterPropertyDestroyer(DestroySelectSafeMotionColorCommandProperty);
+            m_SelectUnsafeMotionColorCommand = new RelayCommand(() => RawNativeModel->SelectUnsafeMotionColor());
+            RegisterPropertyDestroyer(DestroySelectUnsafeMotionColorCommandProperty);
+            m_EnumOperationActionCommand = new RelayCommand<string>(OnEnumOperationActionCommand);
+            RegisterPropertyDestroyer(DestroyEnumOperationActionCommandProperty);
+            m_EnumToolActionCommand = new RelayCommand<string>(OnEnumToolActionCommand);
+            RegisterPropertyDestroyer(DestroyEnumToolActionCommandProperty);
+            m_EnumHolderFromCommand = new RelayCommand<string>(OnEnumHolderFromCommand);
+            RegisterPropertyDestroyer(DestroyEnumHolderFromCommandProperty);
+        }
 
         private void EarlyDestroy()
         {
@@ -289,6 +345,11 @@ namespace NortaRen.ViewModels
             GC.KeepAlive(this);
         }
 
+        public EditableDoubleViewModel OperationToolProjection
+        {
+            get { return m_OperationToolProjection; }
+        }
+
         private void DestroyOperationToolProjectionProperty()
         {
             m_InPropertyDestroyer = true;
@@ -297,6 +358,11 @@ namespace NortaRen.ViewModels
             RaisePropertyChanged("OperationToolProjection");
             oldValue?.Dispose();
             GC.KeepAlive(this);
+        }
+
+        public EditableStringViewModel HolderLibraryName
+        {
+            get { return m_HolderLibraryName; }
         }
 
         private void DestroyHolderLibraryNameProperty()
@@ -309,6 +375,11 @@ namespace NortaRen.ViewModels
             GC.KeepAlive(this);
         }
 
+        public EditableBoolViewModel ShowSafeMotion
+        {
+            get { return m_ShowSafeMotion; }
+        }
+
         private void DestroyShowSafeMotionProperty()
         {
             m_InPropertyDestroyer = true;
@@ -317,6 +388,11 @@ namespace NortaRen.ViewModels
             RaisePropertyChanged("ShowSafeMotion");
             oldValue?.Dispose();
             GC.KeepAlive(this);
+        }
+
+        public EditableBoolViewModel ShowUnsafeMotion
+        {
+            get { return m_ShowUnsafeMotion; }
         }
 
         private void DestroyShowUnsafeMotionProperty()
@@ -329,6 +405,11 @@ namespace NortaRen.ViewModels
             GC.KeepAlive(this);
         }
 
+        public EditableDoubleViewModel Resolution
+        {
+            get { return m_Resolution; }
+        }
+
         private void DestroyResolutionProperty()
         {
             m_InPropertyDestroyer = true;
@@ -337,6 +418,11 @@ namespace NortaRen.ViewModels
             RaisePropertyChanged("Resolution");
             oldValue?.Dispose();
             GC.KeepAlive(this);
+        }
+
+        public EditableDoubleViewModel Tolerance
+        {
+            get { return m_Tolerance; }
         }
 
         private void DestroyToleranceProperty()
@@ -349,6 +435,11 @@ namespace NortaRen.ViewModels
             GC.KeepAlive(this);
         }
 
+        public EditableDoubleViewModel HolderClearance
+        {
+            get { return m_HolderClearance; }
+        }
+
         private void DestroyHolderClearanceProperty()
         {
             m_InPropertyDestroyer = true;
@@ -357,6 +448,11 @@ namespace NortaRen.ViewModels
             RaisePropertyChanged("HolderClearance");
             oldValue?.Dispose();
             GC.KeepAlive(this);
+        }
+
+        public EditableDoubleViewModel ShankClearance
+        {
+            get { return m_ShankClearance; }
         }
 
         private void DestroyShankClearanceProperty()
@@ -369,6 +465,11 @@ namespace NortaRen.ViewModels
             GC.KeepAlive(this);
         }
 
+        public EditableStringViewModel OperationName
+        {
+            get { return m_OperationName; }
+        }
+
         private void DestroyOperationNameProperty()
         {
             m_InPropertyDestroyer = true;
@@ -377,6 +478,11 @@ namespace NortaRen.ViewModels
             RaisePropertyChanged("OperationName");
             oldValue?.Dispose();
             GC.KeepAlive(this);
+        }
+
+        public EditableDoubleViewModel SourceToolProjection
+        {
+            get { return m_SourceToolProjection; }
         }
 
         private void DestroySourceToolProjectionProperty()
@@ -389,6 +495,11 @@ namespace NortaRen.ViewModels
             GC.KeepAlive(this);
         }
 
+        public EditableStringViewModel ResultMessage
+        {
+            get { return m_ResultMessage; }
+        }
+
         private void DestroyResultMessageProperty()
         {
             m_InPropertyDestroyer = true;
@@ -397,6 +508,11 @@ namespace NortaRen.ViewModels
             RaisePropertyChanged("ResultMessage");
             oldValue?.Dispose();
             GC.KeepAlive(this);
+        }
+
+        public EditableDoubleViewModel ResultToolProjection
+        {
+            get { return m_ResultToolProjection; }
         }
 
         private void DestroyResultToolProjectionProperty()
@@ -424,6 +540,11 @@ namespace NortaRen.ViewModels
             GC.KeepAlive(this);
         }
 
+        public EditableColorViewModel SafeMotionColor
+        {
+            get { return m_SafeMotionColor; }
+        }
+
         private void DestroySafeMotionColorProperty()
         {
             m_InPropertyDestroyer = true;
@@ -432,6 +553,11 @@ namespace NortaRen.ViewModels
             RaisePropertyChanged("SafeMotionColor");
             oldValue?.Dispose();
             GC.KeepAlive(this);
+        }
+
+        public EditableColorViewModel UnsafeMotionColor
+        {
+            get { return m_UnsafeMotionColor; }
         }
 
         private void DestroyUnsafeMotionColorProperty()
@@ -481,6 +607,36 @@ namespace NortaRen.ViewModels
             /// Represents the string "Library".
             /// </summary>
             Library,
+        }
+
+        public unsafe OperationSource OperationAction
+        {
+            get { return (OperationSource)RawNativeModel->OperationAction; }
+            set
+            {
+                RawNativeModel->OperationAction = (int)value;
+                m_pModelProxy->Announce("OperationAction");
+            }
+        }
+
+        public unsafe ToolSource ToolAction
+        {
+            get { return (ToolSource)RawNativeModel->ToolAction; }
+            set
+            {
+                RawNativeModel->ToolAction = (int)value;
+                m_pModelProxy->Announce("ToolAction");
+            }
+        }
+
+        public unsafe HolderSource HolderFrom
+        {
+            get { return (HolderSource)RawNativeModel->HolderFrom; }
+            set
+            {
+                RawNativeModel->HolderFrom = (int)value;
+                m_pModelProxy->Announce("HolderFrom");
+            }
         }
 
         public string SourceToolProjectionText

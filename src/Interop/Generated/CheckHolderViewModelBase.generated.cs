@@ -98,6 +98,13 @@ public unsafe partial class CheckHolderViewModelBase
 	protected bool m_InPropertyDestroyer;
 	private readonly NativeCheckHolderObserver m_spModelObserver;
 
+	protected CheckHolderViewModelBase(ICheckHolderManager* pNativeModel)
+	{
+		m_spNativeModel = new NativeCheckHolderReference(pNativeModel);
+		m_pModelProxy = (IObservableModelProxy*)pNativeModel;
+		m_spModelObserver = new NativeCheckHolderObserver(m_pModelProxy, RaisePropertyChanged);
+	}
+
 	protected void RegisterPropertyDestroyer(Action destroyer)
 	{
 		if (m_PropertyDestroyer == null || Array.LastIndexOf(m_PropertyDestroyer.GetInvocationList(), destroyer) == -1)
@@ -114,6 +121,15 @@ public unsafe partial class CheckHolderViewModelBase
 
 	private bool m_IsDisposed;
 	private Action m_PropertyDestroyer;
+
+	private void DisposeManaged()
+	{
+		if (!m_IsDisposed)
+		{
+			m_IsDisposed = true;
+			m_PropertyDestroyer?.Invoke();
+		}
+	}
 
 	[HandleProcessCorruptedStateExceptions]
 	protected virtual void Dispose(bool disposing)

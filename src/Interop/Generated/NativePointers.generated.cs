@@ -7,6 +7,12 @@ public sealed unsafe partial class NativeHolderReference
 {
 	private std.NativeHolder* pPtr;
 
+	public NativeHolderReference(IHolderReference* pNativeModel)
+	{
+		pPtr = (std.NativeHolder*)Module1.AllocateMemory(16ul);
+		pPtr->Model = pNativeModel;
+	}
+
 	public IHolderReference* GetHolderReference()
 	{
 		IHolderReference* result = *(IHolderReference**)pPtr;
@@ -26,6 +32,21 @@ public sealed unsafe partial class NativeHolderReference
 	{
 		Module1.ResetHolder(pPtr);
 		GC.KeepAlive(this);
+	}
+
+	private void DisposeManaged()
+	{
+		DisposeUnmanaged();
+	}
+
+	private void DisposeUnmanaged()
+	{
+		if (pPtr != null)
+		{
+			reset();
+			Module1.FreeMemory(pPtr, 16ul);
+			pPtr = null;
+		}
 	}
 
 	[HandleProcessCorruptedStateExceptions]
@@ -54,10 +75,31 @@ public sealed unsafe partial class NativeHolderObserver
 {
 	private std.NativeHolderObserverHandle* pPtr;
 
+	public NativeHolderObserver(IObservableModelProxy* pModelProxy, Action<string> callback)
+	{
+		pPtr = (std.NativeHolderObserverHandle*)Module1.AllocateMemory(16ul);
+		pPtr->Observer = Module1.ConnectObserver(pModelProxy, callback);
+	}
+
 	public void reset()
 	{
 		Module1.ResetHolderObserver(pPtr);
 		GC.KeepAlive(this);
+	}
+
+	private void DisposeManaged()
+	{
+		DisposeUnmanaged();
+	}
+
+	private void DisposeUnmanaged()
+	{
+		if (pPtr != null)
+		{
+			reset();
+			Module1.FreeMemory(pPtr, 16ul);
+			pPtr = null;
+		}
 	}
 
 	[HandleProcessCorruptedStateExceptions]
@@ -86,6 +128,12 @@ public sealed unsafe partial class NativeCheckHolderReference
 {
 	private std.NativeCheckHolder* pPtr;
 
+	public NativeCheckHolderReference(ICheckHolderManager* pNativeModel)
+	{
+		pPtr = (std.NativeCheckHolder*)Module1.AllocateMemory(16ul);
+		pPtr->Model = pNativeModel;
+	}
+
 	public ICheckHolderManager* GetNativeManager()
 	{
 		ICheckHolderManager* result = *(ICheckHolderManager**)pPtr;
@@ -105,6 +153,21 @@ public sealed unsafe partial class NativeCheckHolderReference
 	{
 		Module1.ResetCheckHolder(pPtr);
 		GC.KeepAlive(this);
+	}
+
+	private void DisposeManaged()
+	{
+		DisposeUnmanaged();
+	}
+
+	private void DisposeUnmanaged()
+	{
+		if (pPtr != null)
+		{
+			reset();
+			Module1.FreeMemory(pPtr, 16ul);
+			pPtr = null;
+		}
 	}
 
 	[HandleProcessCorruptedStateExceptions]
@@ -133,10 +196,31 @@ public sealed unsafe partial class NativeCheckHolderObserver
 {
 	private std.NativeCheckHolderObserverHandle* pPtr;
 
+	public NativeCheckHolderObserver(IObservableModelProxy* pModelProxy, Action<string> callback)
+	{
+		pPtr = (std.NativeCheckHolderObserverHandle*)Module1.AllocateMemory(16ul);
+		pPtr->Observer = Module1.ConnectObserver(pModelProxy, callback);
+	}
+
 	public void reset()
 	{
 		Module1.ResetCheckHolderObserver(pPtr);
 		GC.KeepAlive(this);
+	}
+
+	private void DisposeManaged()
+	{
+		DisposeUnmanaged();
+	}
+
+	private void DisposeUnmanaged()
+	{
+		if (pPtr != null)
+		{
+			reset();
+			Module1.FreeMemory(pPtr, 16ul);
+			pPtr = null;
+		}
 	}
 
 	[HandleProcessCorruptedStateExceptions]

@@ -98,6 +98,13 @@ public unsafe partial class HolderReferenceModelBase
 	protected bool m_InPropertyDestroyer;
 	private readonly NativeHolderObserver m_spModelObserver;
 
+	protected HolderReferenceModelBase(IHolderReference* pNativeModel)
+	{
+		m_spNativeModel = new NativeHolderReference(pNativeModel);
+		m_pModelProxy = (IObservableModelProxy*)pNativeModel;
+		m_spModelObserver = new NativeHolderObserver(m_pModelProxy, RaisePropertyChanged);
+	}
+
 	protected void RegisterPropertyDestroyer(Action destroyer)
 	{
 		if (m_PropertyDestroyer == null || Array.LastIndexOf(m_PropertyDestroyer.GetInvocationList(), destroyer) == -1)
@@ -109,6 +116,15 @@ public unsafe partial class HolderReferenceModelBase
 
 	private bool m_IsDisposed;
 	private Action m_PropertyDestroyer;
+
+	private void DisposeManaged()
+	{
+		if (!m_IsDisposed)
+		{
+			m_IsDisposed = true;
+			m_PropertyDestroyer?.Invoke();
+		}
+	}
 
 	[HandleProcessCorruptedStateExceptions]
 	protected virtual void Dispose(bool disposing)

@@ -7,12 +7,25 @@ namespace NortaRen.ViewModels
     public partial class HolderReferenceViewModel : HolderReferenceModelBase
     {
         #region Constructors and Destructor
+
+        public unsafe HolderReferenceViewModel(IObservableModelProxy* pProxy)
+            : base((IHolderReference*)pProxy)
+        {
+            m_Name = new EditableStringViewModel(pProxy, "Name", &RawNativeModel->Name);
+            RegisterPropertyDestroyer(DestroyNameProperty);
+        }
+
         #endregion
 
         #region Events
         #endregion
 
         #region Accessors
+
+        public EditableStringViewModel Name
+        {
+            get { return m_Name; }
+        }
 
         #endregion
 

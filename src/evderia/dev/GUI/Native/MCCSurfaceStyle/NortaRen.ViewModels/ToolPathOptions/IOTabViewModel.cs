@@ -2,6 +2,7 @@ using ManagedUI.Interop;
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
+using CommunityToolkit.Mvvm.Input;
 using NortaRen;
 
 namespace NortaRen.ViewModels
@@ -9,6 +10,20 @@ namespace NortaRen.ViewModels
     public partial class DialogViewModel : CheckHolderViewModelBase, IDisposable
     {
         #region Constructors and Destructor
+
+        public unsafe DialogViewModel(ICheckHolderManager* pNativeModel)
+            : base(pNativeModel)
+        {
+            m_OKCommand = new RelayCommand(() => RawNativeModel->OK());
+            RegisterPropertyDestroyer(DestroyOKCommandProperty);
+            m_ApplyCommand = new RelayCommand(() => RawNativeModel->Apply());
+            RegisterPropertyDestroyer(DestroyApplyCommandProperty);
+            m_CancelCommand = new RelayCommand(() => RawNativeModel->Cancel());
+            RegisterPropertyDestroyer(DestroyCancelCommandProperty);
+            m_HelpCommand = new RelayCommand(() => RawNativeModel->Help());
+            RegisterPropertyDestroyer(DestroyHelpCommandProperty);
+        }
+
         #endregion
 
         #region Events
