@@ -55,7 +55,7 @@ unsafe class Program
         }
 
         ICheckToolReachManager* toolReach = Module1.OpenCheckToolReachManager((1, 40.0), (7, 55.5));
-        using (var dialog = new DialogViewModel2(toolReach))
+        using (var dialog = new CheckToolReachDialogViewModel(toolReach))
         using (var tools = new ToolReferenceCollectionHandle((HandleBlock*)toolReach->Tools))
         {
             PrintTools("Tools", tools);

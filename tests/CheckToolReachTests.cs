@@ -11,14 +11,14 @@ public unsafe class CheckToolReachTests
     {
         ICheckToolReachManager* manager = Module1.OpenCheckToolReachManager((1, 40.0));
         ICheckToolReachManager* cancelled = Module1.OpenCheckToolReachManager((1, 40.0));
-        var dialog = new DialogViewModel2(manager);
+        var dialog = new CheckToolReachDialogViewModel(manager);
         dialog.ApplyCommand.Execute(null);
         Assert.True(manager->ToolsApplied);
         dialog.HelpCommand.Execute(null);
         Assert.Equal(1, manager->HelpRequests);
         dialog.OKCommand.Execute(null);
         Assert.Equal(DialogState.ClosedByOK, manager->State);
-        using (var other = new DialogViewModel2(cancelled))
+        using (var other = new CheckToolReachDialogViewModel(cancelled))
             other.CancelCommand.Execute(null);
         Assert.Equal(DialogState.ClosedByCancel, cancelled->State);
         Assert.False(cancelled->ToolsApplied);

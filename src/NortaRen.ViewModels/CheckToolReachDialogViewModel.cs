@@ -11,11 +11,11 @@ using ManagedUI.Interop;
 
 namespace NortaRen.ViewModels
 {
-  public class DialogViewModel2 : ManagedViewModelBase, IDisposable
+  public class CheckToolReachDialogViewModel : ManagedViewModelBase, IDisposable
   {
     bool m_IsDisposed;
 
-    public unsafe DialogViewModel2(ICheckToolReachManager* pNativeModel)
+    public unsafe CheckToolReachDialogViewModel(ICheckToolReachManager* pNativeModel)
       : base(pNativeModel)
     {
       CreateINotifyPropertyChangedProperties_();
