@@ -56,7 +56,7 @@ unsafe class Program
 
         ICheckToolReachManager* toolReach = Module1.OpenCheckToolReachManager((1, 40.0), (7, 55.5));
         using (var dialog = new CheckToolReachDialogViewModel(toolReach))
-        using (var tools = new ToolReferenceCollectionHandle((HandleBlock*)toolReach->Tools))
+        using (var tools = new ToolReferenceCollectionHandle((ToolCollection*)toolReach->Tools))
         {
             PrintTools("Tools", tools);
             tools[1].Projection.Value = 60.25;

@@ -179,10 +179,10 @@ public static unsafe class Module1
         box->Block = null;
     }
 
-    public static ButtonBlock* ConnectCollectionObserver(void* collection, void* block)
+    public static CollectionObserver* ConnectCollectionObserver(void* collection, void* block)
     {
         var list = (NativeList*)collection;
-        ButtonBlock* observer = New<ButtonBlock>();
+        CollectionObserver* observer = New<CollectionObserver>();
         observer->Collection = list;
         observer->Block = (NativeBlock*)block;
         observer->Next = list->Observers;
@@ -190,11 +190,11 @@ public static unsafe class Module1
         return observer;
     }
 
-    public static void DisconnectCollectionObserver(ButtonBlock* observer)
+    public static void DisconnectCollectionObserver(CollectionObserver* observer)
     {
         if (observer == null || observer->Collection == null)
             return;
-        ButtonBlock** link = &observer->Collection->Observers;
+        CollectionObserver** link = &observer->Collection->Observers;
         while (*link != observer)
             link = &(*link)->Next;
         *link = observer->Next;
@@ -206,7 +206,7 @@ public static unsafe class Module1
         if (box == null || box->Observer == null)
             return;
         DisconnectCollectionObserver(box->Observer);
-        FreeMemory(box->Observer, (ulong)sizeof(ButtonBlock));
+        FreeMemory(box->Observer, (ulong)sizeof(CollectionObserver));
         box->Observer = null;
     }
 

@@ -62,7 +62,7 @@ public unsafe struct NativeList
     public int Count;
     public int Capacity;
     public IObservableModelProxy** Items;
-    public ButtonBlock* Observers;
+    public CollectionObserver* Observers;
 
     public void Add(IObservableModelProxy* pItem)
     {
@@ -93,9 +93,9 @@ public unsafe struct NativeList
 
     private void Announce(bool added, int index, IObservableModelProxy* pItem)
     {
-        for (ButtonBlock* observer = Observers; observer != null;)
+        for (CollectionObserver* observer = Observers; observer != null;)
         {
-            ButtonBlock* next = observer->Next;
+            CollectionObserver* next = observer->Next;
             ((CollectionChangedCallback)GCHandle.FromIntPtr(observer->Block->Callback).Target)(added, index, pItem);
             observer = next;
         }
@@ -278,24 +278,24 @@ namespace ManagedUI.Interop
     /// <summary>
     /// A native collection observer: calls back through its block on each add and remove of its collection.
     /// </summary>
-    public unsafe struct ButtonBlock
+    public unsafe struct CollectionObserver
     {
         public NativeList* Collection;
         public NativeBlock* Block;
-        public ButtonBlock* Next;
+        public CollectionObserver* Next;
     }
 
     /// <summary>
     /// A native holder collection as the interop layer sees it.
     /// </summary>
-    public struct ConnectionBlock
+    public struct HolderCollection
     {
     }
 
     /// <summary>
     /// A native tool collection as the interop layer sees it.
     /// </summary>
-    public struct HandleBlock
+    public struct ToolCollection
     {
     }
 }

@@ -23,7 +23,7 @@ namespace std
     public unsafe struct NativeModelHandle { public ModelObserver* Observer; }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
-    public unsafe struct NativeCollectionObserver { public ManagedUI.Interop.ButtonBlock* Observer; }
+    public unsafe struct NativeCollectionObserver { public ManagedUI.Interop.CollectionObserver* Observer; }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     public unsafe struct NativeObject { public NativeBlock* Block; }

@@ -38,7 +38,7 @@ public unsafe class CheckToolReachTests
     public void ToolCollectionListsEachToolsNumberAndProjection()
     {
         ICheckToolReachManager* manager = Module1.OpenCheckToolReachManager((1, 40.0), (7, 55.5));
-        var tools = new ToolReferenceCollectionHandle((HandleBlock*)manager->Tools);
+        var tools = new ToolReferenceCollectionHandle((ToolCollection*)manager->Tools);
         Assert.Equal(new[] { 1, 7 }, tools.Select(tool => tool.Number.Value));
         Assert.Equal(new[] { 40.0, 55.5 }, tools.Select(tool => tool.Projection.Value));
 

@@ -35,7 +35,7 @@ namespace ManagedUI.Interop
         /// <summary>
         /// Lists the native collection's holders, then follows each add and remove that its observer calls back with.
         /// </summary>
-        unsafe public HolderReferenceCollection(ConnectionBlock* pCollection)
+        unsafe public HolderReferenceCollection(HolderCollection* pCollection)
             : base(new ObservableCollection<HolderReferenceViewModel>())
         {
             m_ProxyWrapping = pProxy => new HolderReferenceViewModel(pProxy);
@@ -95,7 +95,7 @@ namespace ManagedUI.Interop
 
         protected override unsafe void OnCollectionChanged(NotifyCollectionChangedEventArgs args)
         {
-            if (m_spCollectionObserver.GetNativeCollection() != null)
+            if (m_spCollectionObserver.GetNativeCollectionObserver() != null)
                 base.OnCollectionChanged(args);
         }
         #endregion

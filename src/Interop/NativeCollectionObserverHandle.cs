@@ -6,7 +6,7 @@ unsafe public sealed partial class NativeCollectionObserverHandle : IDisposable
 {
     private std.NativeCollectionObserver* pPtr;
 
-    public NativeCollectionObserverHandle(ManagedUI.Interop.ConnectionBlock* pCollection, std.NativeBlock64* pBlock)
+    public NativeCollectionObserverHandle(ManagedUI.Interop.HolderCollection* pCollection, std.NativeBlock64* pBlock)
     {
         pPtr = (std.NativeCollectionObserver*)Module1.AllocateMemory(16ul);
         pPtr->Observer = Module1.ConnectCollectionObserver(pCollection, pBlock);
@@ -17,16 +17,16 @@ unsafe public sealed partial class NativeCollectionObserverHandle : IDisposable
         Dispose(false);
     }
 
-    public ManagedUI.Interop.ButtonBlock* GetNativeCollection()
+    public ManagedUI.Interop.CollectionObserver* GetNativeCollectionObserver()
     {
-        var returnValue = *(ManagedUI.Interop.ButtonBlock**)pPtr;
+        var returnValue = *(ManagedUI.Interop.CollectionObserver**)pPtr;
         GC.KeepAlive(this);
         return returnValue;
     }
 
-    public ManagedUI.Interop.ButtonBlock* op_MemberSelection()
+    public ManagedUI.Interop.CollectionObserver* op_MemberSelection()
     {
-        var returnValue = *(ManagedUI.Interop.ButtonBlock**)pPtr;
+        var returnValue = *(ManagedUI.Interop.CollectionObserver**)pPtr;
         GC.KeepAlive(this);
         return returnValue;
     }

@@ -101,7 +101,7 @@ namespace ManagedUI.Interop
 
     protected void InitializeCollection(ref ToolReferenceCollectionHandle field, IToolReferenceCollection* collection)
     {
-      field = new ToolReferenceCollectionHandle((HandleBlock*)collection);
+      field = new ToolReferenceCollectionHandle((ToolCollection*)collection);
     }
 
     [HandleProcessCorruptedStateExceptions]

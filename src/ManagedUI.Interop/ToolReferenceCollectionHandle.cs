@@ -10,7 +10,7 @@ namespace ManagedUI.Interop
   /// </summary>
   public unsafe class ToolReferenceCollectionHandle : ReadOnlyCollection<ToolReferenceViewModel>, IDisposable
   {
-    public ToolReferenceCollectionHandle(HandleBlock* pCollection)
+    public ToolReferenceCollectionHandle(ToolCollection* pCollection)
       : base(new List<ToolReferenceViewModel>())
     {
       int count = Module1.GetItemCount(pCollection);

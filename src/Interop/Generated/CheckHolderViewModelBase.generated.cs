@@ -116,7 +116,7 @@ public unsafe partial class CheckHolderViewModelBase
 
 	protected void InitializeCollectionField(ref HolderReferenceCollection field, IHolderReferenceCollection* collection)
 	{
-		field = new HolderReferenceCollection((ConnectionBlock*)collection);
+		field = new HolderReferenceCollection((HolderCollection*)collection);
 	}
 
 	private bool m_IsDisposed;
