@@ -76,10 +76,9 @@ namespace ManagedUI.Interop
 
             m_spCollectionObserver.reset();
 
-            foreach (var proxy in ObservableItems)
+            foreach (var holder in ObservableItems)
             {
-                var toDestroy = proxy;
-                toDestroy?.Dispose();
+                holder?.Dispose();
             }
 
             if (m_IsDisposed == false)

@@ -87,9 +87,9 @@ namespace ManagedUI.Interop
         {
             get
             {
-                var local0 = m_spNativeModel.GetNativeToolReference();
+                var result = m_spNativeModel.GetNativeToolReference();
                 GC.KeepAlive(this);
-                return local0;
+                return result;
             }
         }
 

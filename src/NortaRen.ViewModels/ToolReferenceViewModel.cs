@@ -63,10 +63,9 @@ namespace NortaRen.ViewModels
       EditableIntViewModel value = m_Number;
       m_Number = null;
       RaisePropertyChanged("Number");
-      IDisposable disposable = value as IDisposable;
-      if(disposable != null)
+      if(value != null)
       {
-        disposable.Dispose();
+        value.Dispose();
       }
       GC.KeepAlive(this);
     }
@@ -77,10 +76,9 @@ namespace NortaRen.ViewModels
       EditableDoubleViewModel value = m_Projection;
       m_Projection = null;
       RaisePropertyChanged("Projection");
-      IDisposable disposable = value as IDisposable;
-      if(disposable != null)
+      if(value != null)
       {
-        disposable.Dispose();
+        value.Dispose();
       }
       GC.KeepAlive(this);
     }

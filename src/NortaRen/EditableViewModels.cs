@@ -6,14 +6,6 @@ using msclr.interop;
 namespace NortaRen
 {
     /// <summary>
-    /// Reads the value of a double view model.
-    /// </summary>
-    public interface DoubleValueAccessor
-    {
-        double Value { get; }
-    }
-
-    /// <summary>
     /// One value of a native model, read and written where the model holds it. It raises "Value" whenever the
     /// model announces a change of its property, whether set through it or by the native side.
     /// </summary>
@@ -60,7 +52,7 @@ namespace NortaRen
         }
     }
 
-    public unsafe class EditableDoubleViewModel : EditableViewModel<double>, DoubleValueAccessor
+    public unsafe class EditableDoubleViewModel : EditableViewModel<double>
     {
         private readonly double* m_pValue;
 

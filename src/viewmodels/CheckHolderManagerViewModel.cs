@@ -177,11 +177,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_SelectHolderLibraryCommand;
             m_SelectHolderLibraryCommand = null;
             RaisePropertyChanged("SelectHolderLibraryCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -197,11 +193,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_AddHolderCommand;
             m_AddHolderCommand = null;
             RaisePropertyChanged("AddHolderCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -217,11 +209,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_PerformTestCommand;
             m_PerformTestCommand = null;
             RaisePropertyChanged("PerformTestCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -237,11 +225,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_ResetTestSetupCommand;
             m_ResetTestSetupCommand = null;
             RaisePropertyChanged("ResetTestSetupCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -257,11 +241,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_SelectSafeMotionColorCommand;
             m_SelectSafeMotionColorCommand = null;
             RaisePropertyChanged("SelectSafeMotionColorCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -277,11 +257,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_SelectUnsafeMotionColorCommand;
             m_SelectUnsafeMotionColorCommand = null;
             RaisePropertyChanged("SelectUnsafeMotionColorCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -297,11 +273,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_EnumOperationActionCommand;
             m_EnumOperationActionCommand = null;
             RaisePropertyChanged("EnumOperationActionCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -317,11 +289,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_EnumToolActionCommand;
             m_EnumToolActionCommand = null;
             RaisePropertyChanged("EnumToolActionCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -337,11 +305,7 @@ namespace NortaRen.ViewModels
             ICommand oldValue = m_EnumHolderFromCommand;
             m_EnumHolderFromCommand = null;
             RaisePropertyChanged("EnumHolderFromCommand");
-            if (oldValue as IDisposable != null)
-            {
-                var disposable = oldValue as IDisposable;
-                disposable.Dispose();
-            }
+            (oldValue as IDisposable)?.Dispose();
             GC.KeepAlive(this);
         }
 
@@ -643,7 +607,7 @@ namespace NortaRen.ViewModels
         {
             get
             {
-                var returnValue = ((DoubleValueAccessor)SourceToolProjection).Value.ToString(CreateDoubleStringFormat(SourceToolProjection.DecimalPrecision), CultureInfo.InvariantCulture);
+                var returnValue = SourceToolProjection.Value.ToString(CreateDoubleStringFormat(SourceToolProjection.DecimalPrecision), CultureInfo.InvariantCulture);
                 GC.KeepAlive(this);
                 return returnValue;
             }
@@ -653,7 +617,7 @@ namespace NortaRen.ViewModels
         {
             get
             {
-                var returnValue = ((DoubleValueAccessor)ResultToolProjection).Value.ToString(CreateDoubleStringFormat(ResultToolProjection.DecimalPrecision), CultureInfo.InvariantCulture);
+                var returnValue = ResultToolProjection.Value.ToString(CreateDoubleStringFormat(ResultToolProjection.DecimalPrecision), CultureInfo.InvariantCulture);
                 GC.KeepAlive(this);
                 return returnValue;
             }

@@ -44,7 +44,7 @@ public partial class HolderReferenceViewModel
 		RaisePropertyChanged("Name");
 		if (_raw_Name != null)
 		{
-			((IDisposable)_raw_Name).Dispose();
+			_raw_Name.Dispose();
 		}
 		GC.KeepAlive(this);
 	}
