@@ -15,12 +15,12 @@ namespace ManagedUI.Interop
   {
     public virtual event PropertyChangedEventHandler PropertyChanged;
 
-    protected virtual void raise_PropertyChanged(object value0, PropertyChangedEventArgs value1)
+    protected virtual void raise_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
       PropertyChangedEventHandler handler = PropertyChanged;
       if(handler != null)
       {
-        handler(value0, value1);
+        handler(sender, e);
       }
     }
 
@@ -31,12 +31,12 @@ namespace ManagedUI.Interop
 
     public virtual event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
 
-    protected virtual void raise_ErrorsChanged(object value0, DataErrorsChangedEventArgs value1)
+    protected virtual void raise_ErrorsChanged(object sender, DataErrorsChangedEventArgs e)
     {
       EventHandler<DataErrorsChangedEventArgs> handler = ErrorsChanged;
       if(handler != null)
       {
-        handler(value0, value1);
+        handler(sender, e);
       }
     }
 

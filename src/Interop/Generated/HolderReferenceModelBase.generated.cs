@@ -35,12 +35,12 @@ public unsafe partial class HolderReferenceModelBase
 	private PropertyChangedEventHandler m_PropertyChanged;
 
 	[SpecialName]
-	protected virtual void raise_PropertyChanged(object value0, PropertyChangedEventArgs value1)
+	protected virtual void raise_PropertyChanged(object sender, PropertyChangedEventArgs e)
 	{
 		PropertyChangedEventHandler handler = m_PropertyChanged;
 		if (handler != null)
 		{
-			handler(value0, value1);
+			handler(sender, e);
 		}
 	}
 
@@ -68,12 +68,12 @@ public unsafe partial class HolderReferenceModelBase
 	private EventHandler<DataErrorsChangedEventArgs> m_ErrorsChanged;
 
 	[SpecialName]
-	protected virtual void raise_ErrorsChanged(object value0, DataErrorsChangedEventArgs value1)
+	protected virtual void raise_ErrorsChanged(object sender, DataErrorsChangedEventArgs e)
 	{
 		EventHandler<DataErrorsChangedEventArgs> handler = m_ErrorsChanged;
 		if (handler != null)
 		{
-			handler(value0, value1);
+			handler(sender, e);
 		}
 	}
 
