@@ -115,7 +115,7 @@ public static unsafe class Module1
 
     public static void ResetCheckHolderObserver(std.NativeCheckHolderObserverHandle* box) { ReleaseObserver((ModelObserver**)box); }
 
-    public static void ResetModelHandle(std.NativeModelHandle* box) { ReleaseObserver((ModelObserver**)box); }
+    public static void ResetObserver(std.NativeObserver* box) { ReleaseObserver((ModelObserver**)box); }
 
     public static void ResetObserverPointer(std.NativeModelObserver* box) { ReleaseObserver((ModelObserver**)box); }
 

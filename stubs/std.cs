@@ -20,7 +20,7 @@ namespace std
     public unsafe struct NativeToolModel { public IToolReference* Model; }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
-    public unsafe struct NativeModelHandle { public ModelObserver* Observer; }
+    public unsafe struct NativeObserver { public ModelObserver* Observer; }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     public unsafe struct NativeCollectionObserver { public ManagedUI.Interop.CollectionObserver* Observer; }

@@ -4,11 +4,11 @@ using System.Runtime.InteropServices;
 
 unsafe public sealed partial class NativeObserverHandle : IDisposable
 {
-    private std.NativeModelHandle* pPtr;
+    private std.NativeObserver* pPtr;
 
     public NativeObserverHandle(IObservableModelProxy* pModelProxy, Action<string> callback)
     {
-        pPtr = (std.NativeModelHandle*)Module1.AllocateMemory(16ul);
+        pPtr = (std.NativeObserver*)Module1.AllocateMemory(16ul);
         pPtr->Observer = Module1.ConnectObserver(pModelProxy, callback);
     }
 
@@ -19,7 +19,7 @@ unsafe public sealed partial class NativeObserverHandle : IDisposable
 
     public void reset()
     {
-        Module1.ResetModelHandle(pPtr);
+        Module1.ResetObserver(pPtr);
         GC.KeepAlive(this);
     }
 
