@@ -152,7 +152,7 @@ public static unsafe class Module1
 
     public static NativeBlock* CreateNativeBlock(CollectionChangedCallback callback)
     {
-        var block = (NativeBlock*)AllocateMemory(64ul);
+        var block = New<NativeBlock>();
         block->Callback = GCHandle.ToIntPtr(GCHandle.Alloc(callback));
         return block;
     }
@@ -162,7 +162,7 @@ public static unsafe class Module1
         if (block == null)
             return;
         GCHandle.FromIntPtr(block->Callback).Free();
-        FreeMemory(block, 64ul);
+        FreeMemory(block, (ulong)sizeof(NativeBlock));
     }
 
     public static std.NativeObject* ConstructNativeObject(std.NativeObject* memory, void* block)
